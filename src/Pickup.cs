@@ -66,7 +66,7 @@ public class Pickup : MonoBehaviour
 			Vector3 up = myCamera.transform.position - currentPiece.transform.position;
 			// Turns the piece's forward axis toward the camera a little each frame, not in one
 			// step.
-			currentPiece.transform.rotation = Quaternion.Slerp( currentPiece.transform.rotation,  Quaternion.FromToRotation(currentPiece.transform.forward,up), Time.deltaTime );
+			currentPiece.transform.rotation = Quaternion.Slerp( currentPiece.transform.rotation,  Quaternion.FromToRotation(currentPiece.transform.forward,up) * currentPiece.transform.rotation, Time.deltaTime );
 		}
 	}
 
