@@ -15,7 +15,7 @@ public class Object
 	public static Object Instantiate (Object original)
 	{
 		GameObject o = (GameObject)original, g = new GameObject(o.name + "(Clone)") { tag = o.tag };
-		g.components = o.components.Select(c => c.CopyTo(g)).ToList();
+		g.components = o.components.Select(c => ((Component)c.MemberwiseClone()).Attach(g)).ToList();
 		g.SendMessage("Awake");
 		return g;
 	}
@@ -48,7 +48,7 @@ public class GameObject : Object
 	{
 		foreach (Type t in type.GetCustomAttributes<RequireComponent>().SelectMany(r => r.types).Where(t => !components.Any(t.IsInstanceOfType)))
 			AddComponent(t);
-		components.Add(((Component)Activator.CreateInstance(type)).CopyTo(this));
+		components.Add(((Component)Activator.CreateInstance(type)).Attach(this));
 		return components.Last();
 	}
 
@@ -64,11 +64,10 @@ public class Component : Object
 	public Collider collider => GetComponent<Collider>();
 	public T GetComponent<T> () where T : Component => gameObject.GetComponent<T>();
 
-	internal Component CopyTo (GameObject owner)
+	internal Component Attach (GameObject owner)
 	{
-		Component c = (Component)MemberwiseClone();
-		c.gameObject = owner;
-		return c;
+		gameObject = owner;
+		return this;
 	}
 }
 
