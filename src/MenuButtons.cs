@@ -22,6 +22,6 @@ public class MenuButtons : MonoBehaviour
 	{
 		puzzleMaster.BeginGame();
 		roomLight.enabled = false;
-		transform.Rotate(transform.right, 180f);
+		transform.Rotate(Vector3.right, 180f);
 	}
 }

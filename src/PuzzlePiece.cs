@@ -67,7 +67,7 @@ public class PuzzlePiece : MonoBehaviour
 			if(currentGuess == properPlace)
 			{
 				isCorrect = true;
-				gameObject.layer = (int)puzzleLayer;
+				gameObject.layer = (int)System.Math.Log(puzzleLayer | 1, 2);
 				renderer.material = master.puzzleCorrectMat;
 				master.NextPiece(peiceNumber);
 			}

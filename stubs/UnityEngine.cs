@@ -99,7 +99,6 @@ public class Transform : Component
 	public Vector3 position, localScale = Vector3.One;
 	public Quaternion rotation = Quaternion.Identity;
 	public Vector3 forward => Vector3.Transform(Vector3.UnitZ, rotation);
-	public Vector3 right => Vector3.Transform(Vector3.UnitX, rotation);
 	public Matrix4x4 localToWorldMatrix => Matrix4x4.CreateScale(localScale) * Matrix4x4.CreateFromQuaternion(rotation) with { Translation = position };
 	public void Rotate (Vector3 axis, float angle) => rotation *= Quaternion.CreateFromAxisAngle(Vector3.Normalize(axis), angle * MathF.PI / 180);
 }
@@ -166,7 +165,7 @@ public class SerializeField : Attribute { }
 public class RequireComponent (params Type[] types) : Attribute { public Type[] types = types; }
 public struct LayerMask { public int value; public static implicit operator int (LayerMask mask) => mask.value; }
 public struct RaycastHit { public Collider collider; }
-public enum KeyCode { Escape = 27 }
+public enum KeyCode { Escape }
 public enum Color { red, green }
 
 public static class EngineNames
@@ -175,6 +174,7 @@ public static class EngineNames
 	{
 		public static Vector3 zero => Vector3.Zero;
 		public static Vector3 one => Vector3.One;
+		public static Vector3 right => Vector3.UnitX;
 	}
 
 	extension (Quaternion)
@@ -191,7 +191,7 @@ public static class EngineNames
 
 public static class Physics
 {
-	public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+	public static Vector3 gravity;
 
 	internal static List<Collider> Touching (Collider a) =>
 		Application.All<Collider>().FindAll(b => b != a && Collider.Least(a.Size + b.Size - Vector3.Abs(a.transform.position - b.transform.position) * 2) > 0);

@@ -55,9 +55,10 @@ public class GameTests
 		Carry(p, new Vector3(0, 3, -3));
 		Assert.True(p.transform.position.Y < 1.1f);
 		Take(p.transform.position);
+		p.puzzleLayer.value = 256;
 		Carry(p, Slot(0));
 		Take(Slot(0));
-		Assert.Equal(("Piece0 at <-1.0, 2.0, 0.0>, Correct 1.0", Quaternion.Identity, Vector3.One), (Describe(p), p.transform.rotation, p.transform.localScale));
+		Assert.Equal(("Piece0 at <-1.0, 2.0, 0.0>, Correct 1.0", Quaternion.Identity, Vector3.One, 8), (Describe(p), p.transform.rotation, p.transform.localScale, p.gameObject.layer));
 		Take(played.pieces[1].transform.position);
 		Carry(played.pieces[1], Slot(1));
 		Assert.True(played.floor.transform.position.Y < -5);
